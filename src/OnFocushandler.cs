@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class OnFocushandler : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        GetComponent<InputField>().text = "";
+    }
+}
