@@ -23,27 +23,27 @@ public class APIhandler : MonoBehaviour
     string NETWORKURL;
 
     [SerializeField]
-    public string loginApi;
+    public string loginApi = "player_api.php?";
     [SerializeField]
-    string channelApi;
+    string channelApi = "player_api.php?";
     [SerializeField]
-    string live_categories;
+    string live_categories = "&action=get_live_categories";
     [SerializeField]
-    string movie_categories;
+    string movie_categories = "&action=get_vod_categories";
     [SerializeField]
-    string series_categories;
+    string series_categories = "&action=get_series_categories";
     [SerializeField]
-    string live_StreamAPI;
+    string live_StreamAPI = "&action=get_live_streams";
     [SerializeField]
-    string movie_StreamAPI;
+    string movie_StreamAPI = "&action=get_vod_streams";
     [SerializeField]
-    string series_StreamAPI;
+    string series_StreamAPI = "&action=get_series";
     [SerializeField]
     string Movie_InfoAPI;
     [SerializeField]
-    string Series_EpisodeAPI;
+    string Series_EpisodeAPI = "&action=get_series_info&series_id=";
     [SerializeField]
-    string EPG_Api;
+    string EPG_Api = "xmltv.php?";
     public USERDATA logininfo;
 
     [HideInInspector]
@@ -582,7 +582,7 @@ public class APIhandler : MonoBehaviour
 
         }
         yield return new WaitForSeconds(5.0f);
-        Dictionary<string, UserChannels> users = DataHandler.GetChannelInfo();
+        Dictionary<string, ServerAPIDATA> users = DataHandler.GetChannelInfo();
 
         if (users.ContainsKey(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url))
         {

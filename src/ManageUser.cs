@@ -79,7 +79,7 @@ public class ManageUser : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
             else
             {
                 GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-                MaterialUI.ToastManager.Show(GetComponent<APIhandler>().logininfo.user_info.message
+                MaterialUI.ToastManager.Show(GameController.Instance.APIhandlerInstance.logininfo.user_info.message
                         , 2f, Color.white, Color.black, 36, null);
             }
         }

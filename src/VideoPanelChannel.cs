@@ -43,6 +43,7 @@ public class VideoPanelChannel : MonoBehaviour {
     {
         yield return new WaitForEndOfFrame();
         GameController.Instance.channelIndex = GameController.Instance.CurrentCategories.availableChannel.IndexOf(mChannel);
+        GameController.Instance.currentAvailableChannel = mChannel;
         StopAllCoroutines();
         GameController.Instance.liveTvLoader.SetActive(true);
         GameController.Instance.liveTvError.gameObject.SetActive(false);
