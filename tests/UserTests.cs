@@ -67,6 +67,10 @@ public class UserTests : PlayerTest
         WaitForOutput("[toast] Your account is disabled");
         Assert.False(Scene.UI.ProgressBar.activeSelf);
         Assert.Null(GameObject.Find("DashBoard"));
+
+        File.WriteAllText(PanelData, File.ReadAllText(PanelData).Replace("\"status\": \"Disabled\"", "\"status\": \"Banned\""));
+        Run("user 1");
+        WaitForOutput("[toast] Welcome to the demo panel");
     }
 
     [Fact]
