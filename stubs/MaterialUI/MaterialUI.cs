@@ -10,19 +10,13 @@ namespace MaterialUI
 
     public class ImageData
     {
-        public ImageData(MaterialIconEnum icon)
-        {
-            this.icon = icon;
-        }
-
-        public MaterialIconEnum icon { get; }
     }
 
     public static class MaterialIconHelper
     {
         public static ImageData GetIcon(MaterialIconEnum iconEnum)
         {
-            return new ImageData(iconEnum);
+            return new ImageData();
         }
     }
 

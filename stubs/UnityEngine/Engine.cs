@@ -42,7 +42,7 @@ namespace UnityEngine
             return Roots.SelectMany(Tree);
         }
 
-        public static IEnumerable<GameObject> Tree(GameObject root)
+        static IEnumerable<GameObject> Tree(GameObject root)
         {
             return new[] { root }.Concat(root.transform.children.ToList().SelectMany(c => Tree(c.gameObject)));
         }
