@@ -592,6 +592,18 @@ public class APIhandler : MonoBehaviour
         {
             users.Add(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url, GameController.Instance.CurrentUserChannels);
         }
+        for (int i = 0; i < GameController.Instance.CurrentFavData.FavLive.Count; i++)
+        {
+            if (GameController.Instance.CurrentUserChannels.available_channels_LiveStream.Find(x => x.stream_id == GameController.Instance.CurrentFavData.FavLive[i].stream_id) != null)
+            {
+                GameController.Instance.CurrentUserChannels.categories_LiveStream[0].availableChannel.Add(GameController.Instance.CurrentFavData.FavLive[i]);
+            }
+            else
+            {
+                GameController.Instance.CurrentFavData.FavLive.Remove(GameController.Instance.CurrentFavData.FavLive[i]);
+                i--;
+            }
+        }
         for (int i = 0; i < GameController.Instance.CurrentFavData.FavMovies.Count; i++)
         {
             if (GameController.Instance.CurrentUserChannels.available_channele_Movie.Find(x => x.stream_id == GameController.Instance.CurrentFavData.FavMovies[i].stream_id) != null)

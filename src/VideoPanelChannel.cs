@@ -249,8 +249,8 @@ public class VideoPanelChannel : MonoBehaviour {
                             else
                             {
                                 GameController.Instance.UIControllerInstance.NowPlaying.text = GameController.Instance.EpgPrograme[i].title;
-                                DateTime dtStart = Convert.ToDateTime(strCurStartTime).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
-                                DateTime dtStop = Convert.ToDateTime(strCureStopTime).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
+                                DateTime dtStart = Convert.ToDateTime(strCurStartTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                DateTime dtStop = Convert.ToDateTime(strCureStopTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
                                 GameController.Instance.UIControllerInstance.NowProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                 GameController.Instance.UIControllerInstance.objNowPlaying.SetActive(true);
                                 TimeSpan diffe = (dtStop - dtStart);
@@ -328,8 +328,8 @@ public class VideoPanelChannel : MonoBehaviour {
                             else
                             {
                                 GameController.Instance.UIControllerInstance.nextProgramme.text = GameController.Instance.EpgPrograme[i + 1].title;
-                                DateTime dtStart = Convert.ToDateTime(strNextStartTime).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
-                                DateTime dtStop = Convert.ToDateTime(strnextStopTime).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
+                                DateTime dtStart = Convert.ToDateTime(strNextStartTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                DateTime dtStop = Convert.ToDateTime(strnextStopTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
                                 GameController.Instance.UIControllerInstance.NextProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                 GameController.Instance.UIControllerInstance.objNextPlaying.SetActive(true);
                                 GameController.Instance.epg2.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 1].title;
@@ -369,8 +369,8 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else
                                 {
-                                    DateTime dtStart = Convert.ToDateTime(epgStartTime3).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
-                                    DateTime dtStop = Convert.ToDateTime(epgEndTime3).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
+                                    DateTime dtStart = Convert.ToDateTime(epgStartTime3).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                    DateTime dtStop = Convert.ToDateTime(epgEndTime3).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
                                     GameController.Instance.epg3.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 2].title;
 
                                 }
@@ -383,8 +383,8 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else
                                 {
-                                    DateTime dtStart = Convert.ToDateTime(epgStartTime4).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
-                                    DateTime dtStop = Convert.ToDateTime(epgEndTime4).Add(DateTime.Now - (DateTime.UtcNow + strCurStartTimeSpann));
+                                    DateTime dtStart = Convert.ToDateTime(epgStartTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                    DateTime dtStop = Convert.ToDateTime(epgEndTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
                                     GameController.Instance.epg4.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 3].title;
                                 }
                             }

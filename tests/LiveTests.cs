@@ -39,9 +39,7 @@ public class LiveTests : PlayerTest
     static void AssertTimes(programme show, string text)
     {
         DateTime start = DateTime.ParseExact(show.start.Substring(0, 14), "yyyyMMddHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
-        string[] times = text.Split(" / ");
-        Assert.InRange((DateTime.Parse(times[0]) - start.ToLocalTime()).TotalMinutes % 1440, -1.01, 1.01);
-        Assert.InRange((DateTime.Parse(times[1]) - start.AddHours(1).ToLocalTime()).TotalMinutes % 1440, -1.01, 1.01);
+        Assert.Equal(start.ToLocalTime().ToString("HH:mm") + " / " + start.AddHours(1).ToLocalTime().ToString("HH:mm"), text);
     }
 
     [Fact]

@@ -95,19 +95,22 @@ public class UserTests : PlayerTest
     }
 
     [Fact]
-    public void RefreshListsEveryCategoryWithItsCountAndDropsVanishedFavouriteMovies()
+    public void RefreshListsEveryCategoryWithItsCountAndDropsVanishedFavourites()
     {
         LoginDemo();
         Scene.Game.CurrentFavData.FavMovies.Add(new AvailableChannel { stream_id = 201, name = "Fast Road", category_id = "10" });
         Scene.Game.CurrentFavData.FavMovies.Add(new AvailableChannel { stream_id = 299, name = "Gone", category_id = "10" });
+        Scene.Game.CurrentFavData.FavLive.Add(new AvailableChannel { stream_id = 101, name = "News One", category_id = "1" });
+        Scene.Game.CurrentFavData.FavLive.Add(new AvailableChannel { stream_id = 199, name = "Gone", category_id = "1" });
         Run("refresh");
         WaitForOutput("[toast] Channels refreshed successfully", 2);
         Run("list Live");
-        Assert.Equal("0. FAVOURITES (0)\n1. News and Sport (2)\n2. Kids (0)\n3. UNCATEGORIES (1)", TextOf("CategoryList"));
+        Assert.Equal("0. FAVOURITES (1)\n1. News and Sport (2)\n2. Kids (0)\n3. UNCATEGORIES (1)", TextOf("CategoryList"));
         Run("list Movie");
         Assert.Equal("0. FAVOURITES (1)\n1. Action (2)\n2. Comedy (1)\n3. UNCATEGORIES (0)", TextOf("CategoryList"));
         Run("list Series");
         Assert.Equal("0. FAVOURITES (0)\n1. Drama (2)\n2. Documentary (1)\n3. UNCATEGORIES (0)", TextOf("CategoryList"));
         Assert.Equal(new[] { 201 }, DataHandler.GetFavInfo()[DemoKey].FavMovies.Select(m => m.stream_id));
+        Assert.Equal(new[] { 101 }, DataHandler.GetFavInfo()[DemoKey].FavLive.Select(c => c.stream_id));
     }
 }

@@ -8,7 +8,14 @@ namespace UnityEngine.UI
 {
     public class Text : MonoBehaviour
     {
-        public string text = "";
+        string content = "";
+
+        // As in Unity, a null text reads back as "".
+        public string text
+        {
+            get { return content; }
+            set { content = value ?? ""; }
+        }
     }
 
     public class InputField : MonoBehaviour
