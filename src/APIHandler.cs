@@ -11,6 +11,7 @@ using LitJson;
 using System.IO.Compression;
 using MaterialUI;
 using System.Linq;
+using System.Threading.Tasks;
 
 
 public class APIhandler : MonoBehaviour
@@ -68,20 +69,29 @@ public class APIhandler : MonoBehaviour
     {
         string url_server_login = link + "/" + loginApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword);
 
-        var _client = new HttpClient();
-        var result = await _client.GetAsync(url_server_login);
-        if (result.IsSuccessStatusCode)
+        try
         {
-            var resp = await result.Content.ReadAsStringAsync();
-            GameController.Instance.UIControllerInstance.LoginBTN.interactable = true;
-            Processjson_login(resp, link);
+            var _client = new HttpClient();
+            var result = await _client.GetAsync(url_server_login);
+            if (result.IsSuccessStatusCode)
+            {
+                var resp = await result.Content.ReadAsStringAsync();
+                GameController.Instance.UIControllerInstance.LoginBTN.interactable = true;
+                Processjson_login(resp, link);
+            }
+            else
+            {
+                GameController.Instance.UIControllerInstance.LoginBTN.interactable = true;
+                this.gameObject.GetComponent<UIController>().ProgressBar.SetActive(false);
+                ToastManager.Show(result.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
+                Debug.Log(result.ReasonPhrase);
+            }
         }
-        else
+        catch (Exception e)
         {
             GameController.Instance.UIControllerInstance.LoginBTN.interactable = true;
             this.gameObject.GetComponent<UIController>().ProgressBar.SetActive(false);
-            ToastManager.Show(result.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
-            Debug.Log(result.ReasonPhrase);
+            ToastManager.Show(e.Message, 2.0f, Color.white, Color.black, 36);
         }
     }
 
@@ -178,14 +188,15 @@ public class APIhandler : MonoBehaviour
     }
 
 
-    public void GetUserChannels(string userName, string userPassword, string baseUrl)
+    public async void GetUserChannels(string userName, string userPassword, string baseUrl)
     {
         try
         {
-            ChannelAPI(userName, userPassword, baseUrl);
+            await ChannelAPI(userName, userPassword, baseUrl);
         }
         catch (Exception e)
         {
+            UpdateDdialog.Hide();
             ToastManager.Show(e.Message, 2.0f, Color.white, Color.black, 36);
         }
     }
@@ -217,7 +228,7 @@ public class APIhandler : MonoBehaviour
     }
 
 
-    async void ChannelAPI(string userName, string userPassword, string baseUrl)
+    async Task ChannelAPI(string userName, string userPassword, string baseUrl)
     {
         this.gameObject.GetComponent<UIController>().ProgressBar.SetActive(false);
         GameController.Instance.IsUpdationCompleted = false;
@@ -452,7 +463,7 @@ public class APIhandler : MonoBehaviour
                 else
                     a.episode_run_time = null;
 
-                if (jsonString.Contains("episode_run_time"))
+                if (jsonString.Contains("category_id"))
                 {
                     if (j[i]["category_id"] != null)
                         a.category_id = (string)j[i]["category_id"].ToString();
@@ -638,7 +649,7 @@ public class APIhandler : MonoBehaviour
         }
         for (int i = 0; i < GameController.Instance.CurrentFavData.RecentWatchEpisode.Count; i++)
         {
-            if (GameController.Instance.CurrentUserChannels.available_episodes.Find(x => x.id == GameController.Instance.CurrentFavData.RecentWatchEpisode[i].SeriesStreamid.ToString()) == null)
+            if (GameController.Instance.CurrentUserChannels.available_episodes.Count > 0 && GameController.Instance.CurrentUserChannels.available_episodes.Find(x => x.id == GameController.Instance.CurrentFavData.RecentWatchEpisode[i].SeriesStreamid.ToString()) == null)
             {
                 GameController.Instance.CurrentFavData.RecentWatchEpisode.Remove(GameController.Instance.CurrentFavData.RecentWatchEpisode[i]);
                 i--;
@@ -675,19 +686,27 @@ public class APIhandler : MonoBehaviour
 
        
 
-        var _client = new HttpClient();
-        var result = await _client.GetAsync(url_movieInfo);
-
-        if (result.IsSuccessStatusCode)
+        try
         {
-            var resp = await result.Content.ReadAsStringAsync();
-            Processjson_MovieInfo(resp);
+            var _client = new HttpClient();
+            var result = await _client.GetAsync(url_movieInfo);
+
+            if (result.IsSuccessStatusCode)
+            {
+                var resp = await result.Content.ReadAsStringAsync();
+                Processjson_MovieInfo(resp);
+            }
+            else
+            {
+                GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
+                ToastManager.Show(result.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
+                Debug.Log(result.ReasonPhrase);
+            }
         }
-        else
+        catch (Exception e)
         {
             GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-            ToastManager.Show(result.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
-            Debug.Log(result.ReasonPhrase);
+            ToastManager.Show(e.Message, 2.0f, Color.white, Color.black, 36);
         }
     }
 
@@ -711,19 +730,27 @@ public class APIhandler : MonoBehaviour
         string url = CreateURL();
         string Url_Episode = url + "/" + loginApi + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + Series_EpisodeAPI + Uri.EscapeDataString(seriesID);
        
-        var _client = new HttpClient();
-        var result = await _client.GetAsync(Url_Episode);
-
-        if (result.IsSuccessStatusCode)
+        try
         {
-            var resp = await result.Content.ReadAsStringAsync();
-            Processjson_SeriesEpisode(resp);
+            var _client = new HttpClient();
+            var result = await _client.GetAsync(Url_Episode);
+
+            if (result.IsSuccessStatusCode)
+            {
+                var resp = await result.Content.ReadAsStringAsync();
+                Processjson_SeriesEpisode(resp);
+            }
+            else
+            {
+                GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
+                ToastManager.Show(result.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
+                Debug.Log(result.ReasonPhrase);
+            }
         }
-        else
+        catch (Exception e)
         {
             GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-            ToastManager.Show(result.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
-            Debug.Log(result.ReasonPhrase);
+            ToastManager.Show(e.Message, 2.0f, Color.white, Color.black, 36);
         }
     }
     private void Processjson_SeriesEpisode(string jsonString)
@@ -782,7 +809,7 @@ public class APIhandler : MonoBehaviour
                             ep.custom_sid = null;
                     }
                     else ep.custom_sid = null;
-                    if (!string.IsNullOrEmpty(j["episodes"][i][k]["added"].ToString()))
+                    if (!string.IsNullOrEmpty(j["episodes"][i][k]["added"]?.ToString()))
                     {
                         if (j["episodes"][i][k]["added"] != null)
                             ep.added = int.Parse(j["episodes"][i][k]["added"].ToString());
@@ -894,21 +921,29 @@ public class APIhandler : MonoBehaviour
         string url = CreateURL();
         string url_EPG = url + "/" + EPG_Api + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password);
 
-        var _client = new HttpClient();
-        var epg = await _client.GetAsync(url_EPG);
-
-        if (epg.IsSuccessStatusCode)
+        try
         {
+            var _client = new HttpClient();
+            var epg = await _client.GetAsync(url_EPG);
 
-            var resp = await epg.Content.ReadAsStringAsync();
-            Process_Epg(resp);
+            if (epg.IsSuccessStatusCode)
+            {
+
+                var resp = await epg.Content.ReadAsStringAsync();
+                Process_Epg(resp);
+            }
+            else
+            {
+                EpgLoaderDialog.Hide();
+                ToastManager.Show(epg.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
+
+                Debug.Log(epg.ReasonPhrase);
+            }
         }
-        else
+        catch (Exception e)
         {
             EpgLoaderDialog.Hide();
-            ToastManager.Show(epg.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
-
-            Debug.Log(epg.ReasonPhrase);
+            ToastManager.Show(e.Message, 2.0f, Color.white, Color.black, 36);
         }
 
     }
@@ -937,7 +972,7 @@ public class APIhandler : MonoBehaviour
                     p.start = keywordList[i].SelectSingleNode("@start").Value;
                     p.stop = keywordList[i].SelectSingleNode("@stop").Value;
                     p.title = keywordList[i].SelectSingleNode("title").InnerText;
-                    p.desc = keywordList[i].SelectSingleNode("desc").InnerText;
+                    p.desc = keywordList[i].SelectSingleNode("desc")?.InnerText;
                     GameController.Instance.CurrentEPGData.epgProgramme.Add(p);
                 }
             }
@@ -976,21 +1011,29 @@ public class APIhandler : MonoBehaviour
 
         Debug.Log("Catchup stream_id=" + streamid);
 
-        var _client = new HttpClient();
-        var catchup = await _client.GetAsync(url_catch);
-
-
-
-        if (catchup.IsSuccessStatusCode)
+        try
         {
-            var resp = await catchup.Content.ReadAsStringAsync();
+            var _client = new HttpClient();
+            var catchup = await _client.GetAsync(url_catch);
 
-            StartCoroutine(GameController.Instance.ScreenHandlerInstance.CreateCatchupDateList(resp,streamid,name));
+
+
+            if (catchup.IsSuccessStatusCode)
+            {
+                var resp = await catchup.Content.ReadAsStringAsync();
+
+                StartCoroutine(GameController.Instance.ScreenHandlerInstance.CreateCatchupDateList(resp,streamid,name));
+            }
+            else
+            {
+                ToastManager.Show(catchup.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
+                Debug.Log(catchup.ReasonPhrase);
+                this.gameObject.GetComponent<UIController>().ProgressBar.SetActive(false);
+            }
         }
-        else
+        catch (Exception e)
         {
-            ToastManager.Show(catchup.ReasonPhrase, 2.0f, Color.white, Color.black, 36);
-            Debug.Log(catchup.ReasonPhrase);
+            ToastManager.Show(e.Message, 2.0f, Color.white, Color.black, 36);
             this.gameObject.GetComponent<UIController>().ProgressBar.SetActive(false);
         }
 

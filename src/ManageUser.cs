@@ -40,53 +40,62 @@ public class ManageUser : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
     {
         string url = userdata.server_info.serverurl + "/" + GameController.Instance.APIhandlerInstance.loginApi +
        "username=" + Uri.EscapeDataString(userdata.user_info.username ?? "") + "&password=" + Uri.EscapeDataString(userdata.user_info.password ?? "");
-        HttpClient client = new HttpClient();
-        HttpResponseMessage response = await client.GetAsync(url);
-
-        if (response.IsSuccessStatusCode)
+        try
         {
-            string responseContent = await response.Content.ReadAsStringAsync();
-            GameController.Instance.APIhandlerInstance.logininfo = JsonUtility.FromJson<USERDATA>(responseContent);
+            HttpClient client = new HttpClient();
+            HttpResponseMessage response = await client.GetAsync(url);
 
-            if (GameController.Instance.APIhandlerInstance.logininfo.user_info.auth == 0)
+            if (response.IsSuccessStatusCode)
             {
-                GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-                MaterialUI.ToastManager.Show(GetComponent<Language>().LoginInvalidUserPassPopup
-                        , 2.0f, Color.white, Color.black, 36, null);
-            }
-            else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status == "Expired")
-            {
-                GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-                MaterialUI.ToastManager.Show(GetComponent<Language>().LoginAccountStatusExpiredPopup
-                        , 2f, Color.white, Color.black, 36, null);
-            }
-            else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status == "Disabled")
-            {
-                GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-                MaterialUI.ToastManager.Show(GetComponent<Language>().LoginAccountStatusDisablePopup
-                        , 2f, Color.white, Color.black, 36, null);
-            }
-            else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status == "Active")
-            {
+                string responseContent = await response.Content.ReadAsStringAsync();
+                GameController.Instance.APIhandlerInstance.logininfo = JsonUtility.FromJson<USERDATA>(responseContent);
 
-                if (!PlayerPrefs.HasKey("ChannelAutoUpdate"))
+                if (GameController.Instance.APIhandlerInstance.logininfo.user_info.auth == 0)
                 {
-                    PlayerPrefs.SetString("ChannelAutoUpdate", DateTime.Now.AddDays(-1).ToString());
+                    GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
+                    MaterialUI.ToastManager.Show(GetComponent<Language>().LoginInvalidUserPassPopup
+                            , 2.0f, Color.white, Color.black, 36, null);
                 }
-                PlayerPrefs.SetString("Portal", userdata.user_info.username + userdata.server_info.url);
-                GameController.Instance.GetChannels(userdata.user_info.username + userdata.server_info.url, userdata.server_info.serverurl, false);
+                else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status == "Expired")
+                {
+                    GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
+                    MaterialUI.ToastManager.Show(GetComponent<Language>().LoginAccountStatusExpiredPopup
+                            , 2f, Color.white, Color.black, 36, null);
+                }
+                else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status == "Disabled")
+                {
+                    GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
+                    MaterialUI.ToastManager.Show(GetComponent<Language>().LoginAccountStatusDisablePopup
+                            , 2f, Color.white, Color.black, 36, null);
+                }
+                else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status == "Active")
+                {
+
+                    if (!PlayerPrefs.HasKey("ChannelAutoUpdate"))
+                    {
+                        PlayerPrefs.SetString("ChannelAutoUpdate", DateTime.Now.AddDays(-1).ToString());
+                    }
+                    PlayerPrefs.SetString("Portal", userdata.user_info.username + userdata.server_info.url);
+                    GameController.Instance.GetChannels(userdata.user_info.username + userdata.server_info.url, userdata.server_info.serverurl, false);
+                }
+                else
+                {
+                    GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
+                    MaterialUI.ToastManager.Show(GameController.Instance.APIhandlerInstance.logininfo.user_info.message
+                            , 2f, Color.white, Color.black, 36, null);
+                }
             }
             else
             {
                 GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-                MaterialUI.ToastManager.Show(GameController.Instance.APIhandlerInstance.logininfo.user_info.message
-                        , 2f, Color.white, Color.black, 36, null);
+                MaterialUI.ToastManager.Show(response.ReasonPhrase
+                            , 2f, Color.white, Color.black, 36, null);
             }
         }
-        else
+        catch (Exception e)
         {
             GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-            MaterialUI.ToastManager.Show(response.ReasonPhrase
+            MaterialUI.ToastManager.Show(e.Message
                         , 2f, Color.white, Color.black, 36, null);
         }
     }

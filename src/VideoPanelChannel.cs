@@ -168,7 +168,7 @@ public class VideoPanelChannel : MonoBehaviour {
             GameController.Instance.EpgPrograme = GameController.Instance.CurrentEPGData.epgProgramme.FindAll(x => x.channel == mChannel.epg_channel_id);
             if (GameController.Instance.EpgPrograme.Count > 0)
             {
-                for (int i = 0; i < GameController.Instance.EpgPrograme.Count - 1; i++)
+                for (int i = 0; i < GameController.Instance.EpgPrograme.Count; i++)
                 {
                     strCurStartTime = "";
                     strCureStopTime = "";
@@ -182,10 +182,13 @@ public class VideoPanelChannel : MonoBehaviour {
                     strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[0];
                     strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(char.Parse(" "))[0];
                     strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[1];
-                    TimeSpan strCurStartTimeSpann = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)), int.Parse(strCurStartTimeSpan.Substring(3, 2)), 0);
+                    TimeSpan strCurStartTimeSpann = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)), int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
                     
-                    strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(char.Parse(" "))[0];
-                    strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(char.Parse(" "))[0];
+                    if (GameController.Instance.EpgPrograme.Count > i + 1)
+                    {
+                        strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(char.Parse(" "))[0];
+                        strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(char.Parse(" "))[0];
+                    }
                     if (GameController.Instance.EpgPrograme.Count > i + 2)
                     {
                         epgStartTime3 = GameController.Instance.EpgPrograme[i + 2].start.Split(char.Parse(" "))[0];
@@ -203,8 +206,11 @@ public class VideoPanelChannel : MonoBehaviour {
                             strCurStartTime = strCurStartTime.Substring(0, 4) + "/" + strCurStartTime.Substring(4, 2) + "/" + strCurStartTime.Substring(6, 2) + " " + strCurStartTime.Substring(8, 2) + ":" + strCurStartTime.Substring(10, 2) + ":" + strCurStartTime.Substring(12, 2);
                             strCureStopTime = strCureStopTime.Substring(0, 4) + "/" + strCureStopTime.Substring(4, 2) + "/" + strCureStopTime.Substring(6, 2) + " " + strCureStopTime.Substring(8, 2) + ":" + strCureStopTime.Substring(10, 2) + ":" + strCureStopTime.Substring(12, 2);
 
-                            strNextStartTime = strNextStartTime.Substring(0, 4) + "/" + strNextStartTime.Substring(4, 2) + "/" + strNextStartTime.Substring(6, 2) + " " + strNextStartTime.Substring(8, 2) + ":" + strNextStartTime.Substring(10, 2) + ":" + strNextStartTime.Substring(12, 2);
-                            strnextStopTime = strnextStopTime.Substring(0, 4) + "/" + strnextStopTime.Substring(4, 2) + "/" + strnextStopTime.Substring(6, 2) + " " + strnextStopTime.Substring(8, 2) + ":" + strnextStopTime.Substring(10, 2) + ":" + strnextStopTime.Substring(12, 2);
+                            if (GameController.Instance.EpgPrograme.Count > i + 1)
+                            {
+                                strNextStartTime = strNextStartTime.Substring(0, 4) + "/" + strNextStartTime.Substring(4, 2) + "/" + strNextStartTime.Substring(6, 2) + " " + strNextStartTime.Substring(8, 2) + ":" + strNextStartTime.Substring(10, 2) + ":" + strNextStartTime.Substring(12, 2);
+                                strnextStopTime = strnextStopTime.Substring(0, 4) + "/" + strnextStopTime.Substring(4, 2) + "/" + strnextStopTime.Substring(6, 2) + " " + strnextStopTime.Substring(8, 2) + ":" + strnextStopTime.Substring(10, 2) + ":" + strnextStopTime.Substring(12, 2);
+                            }
                             if (GameController.Instance.EpgPrograme.Count > i + 2)
                             {
                                 epgStartTime3 = epgStartTime3.Substring(0, 4) + "/" + epgStartTime3.Substring(4, 2) + "/" + epgStartTime3.Substring(6, 2) + " " + epgStartTime3.Substring(8, 2) + ":" + epgStartTime3.Substring(10, 2) + ":" + epgStartTime3.Substring(12, 2);
@@ -294,7 +300,7 @@ public class VideoPanelChannel : MonoBehaviour {
                                     GameController.Instance.MS4LiveSlider.value = Convert.ToSingle(getFloat2);
                                 }
                             }
-                            if (string.IsNullOrEmpty(GameController.Instance.EpgPrograme[i + 1].title))
+                            if (GameController.Instance.EpgPrograme.Count <= i + 1 || string.IsNullOrEmpty(GameController.Instance.EpgPrograme[i + 1].title))
                             {
                                 GameController.Instance.UIControllerInstance.nextProgramme.text = "No EPG found";
                                 GameController.Instance.UIControllerInstance.NextProgrammeTime.text = "00:00/00:00";
@@ -375,6 +381,10 @@ public class VideoPanelChannel : MonoBehaviour {
 
                                 }
                             }
+                            else
+                            {
+                                GameController.Instance.epg3.text = "NO EPG FOUND";
+                            }
                             if (GameController.Instance.EpgPrograme.Count > i + 3)
                             {
                                 if (string.IsNullOrEmpty(GameController.Instance.EpgPrograme[i + 3].title))
@@ -387,6 +397,10 @@ public class VideoPanelChannel : MonoBehaviour {
                                     DateTime dtStop = Convert.ToDateTime(epgEndTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
                                     GameController.Instance.epg4.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 3].title;
                                 }
+                            }
+                            else
+                            {
+                                GameController.Instance.epg4.text = "NO EPG FOUND";
                             }
                             break;
                         }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,12 +15,18 @@ public class ContentTests : PlayerTest
         Assert.Equal(new[] { "Night Shift", "Action, Thriller", "01:35:10", "Two guards and one long night." },
             new[] { "MovieName", "MovieGenre", "MovieDuration", "MoviePlot" }.Select(TextOf));
         Assert.False(Scene.UI.ProgressBar.activeSelf);
+
+        StopPanel();
+        Run("close MovieInfoPanel", "movie 202");
+        WaitForOutput("[toast] Connection refused");
+        Assert.False(Scene.UI.ProgressBar.activeSelf);
     }
 
     [Fact]
     public void ASeriesListsItsSeasonsWithTheirEpisodesOrTheirCounts()
     {
         LoginDemo();
+        File.WriteAllText(PanelData, File.ReadAllText(PanelData).Replace("\"added\": \"1700000100\"", "\"added\": null"));
         Run("series 301");
         WaitFor(() => GameObject.Find("SeriesInfoPanel") != null);
         Assert.Equal("SEASON 1\n  Harbour Town - S01E01 - Arrival\n  Harbour Town - S01E02 - The Storm\nSEASON 2\n  Harbour Town - S02E01 - Return",
@@ -30,6 +37,11 @@ public class ContentTests : PlayerTest
         WaitFor(() => GameObject.Find("CategoryListPanel") != null);
         Assert.Equal("0. SEASON 1 (2)\n1. SEASON 2 (1)", TextOf("CategoryList"));
         Assert.Null(GameObject.Find("SeriesInfoPanel"));
+
+        StopPanel();
+        Run("series 301");
+        WaitForOutput("[toast] Connection refused");
+        Assert.False(Scene.UI.ProgressBar.activeSelf);
     }
 
     [Fact]
@@ -39,6 +51,7 @@ public class ContentTests : PlayerTest
         Run("epg");
         Assert.Contains("[dialog] EPG: ", Output);
         WaitForOutput("[toast] EPG installed - 96");
+        File.WriteAllText(PanelData, File.ReadAllText(PanelData).Replace(", \"desc\": \"Markets and money.\"", ""));
         Run("epg");
         WaitForOutput("[toast] EPG installed - 96", 2);
         Assert.Equal(96, DataHandler.GetEpgInfo()[DemoKey].epgProgramme.Count);
@@ -47,6 +60,11 @@ public class ContentTests : PlayerTest
         Run("user 1");
         WaitFor(() => GameObject.Find("DashBoard") != null);
         Assert.Equal(96, Scene.Game.CurrentEPGData.epgProgramme.Count);
+
+        StopPanel();
+        Run("epg");
+        WaitForOutput("[toast] Connection refused");
+        Assert.Null(GameObject.Find("DialogProgress"));
     }
 
     [Fact]
@@ -77,5 +95,10 @@ public class ContentTests : PlayerTest
         WaitFor(() => GameObject.Find("CatchupPanel") != null);
         Assert.Equal("Music Three", TextOf("CatchupTitle"));
         Assert.Equal("", TextOf("CatchupDateList"));
+
+        StopPanel();
+        Run("close CatchupPanel", "catchup 101 News One");
+        WaitForOutput("[toast] Connection refused");
+        Assert.False(Scene.UI.ProgressBar.activeSelf);
     }
 }

@@ -42,6 +42,11 @@ public class LiveTests : PlayerTest
         Assert.Equal(start.ToLocalTime().ToString("HH:mm") + " / " + start.AddHours(1).ToLocalTime().ToString("HH:mm"), text);
     }
 
+    static string AtMinus0330(string time)
+    {
+        return DateTime.ParseExact(time.Substring(0, 14), "yyyyMMddHHmmss", CultureInfo.InvariantCulture).AddMinutes(-210).ToString("yyyyMMddHHmmss") + " -0330";
+    }
+
     [Fact]
     public void TheLivePanelShowsNowAndNextAndTheSliderRunsEachSecond()
     {
@@ -68,6 +73,23 @@ public class LiveTests : PlayerTest
         Zap("next");
         Assert.Equal("No EPG found", TextOf("NowPlaying"));
         Assert.Equal("NO EPG FOUND", TextOf("epg1"));
+
+        // The same guide from a panel at -03:30, then with its airing programme alone.
+        programme airing = new programme { start = news[now].start };
+        foreach (programme show in news)
+        {
+            show.start = AtMinus0330(show.start);
+            show.stop = AtMinus0330(show.stop);
+        }
+        Zap("live 1 0");
+        Assert.Equal(news[now].title, TextOf("NowPlaying"));
+        AssertTimes(airing, TextOf("NowProgrammeTime"));
+        Scene.Game.CurrentEPGData.epgProgramme.RemoveAll(p => p.channel == "news.one" && p != news[now]);
+        Zap("live 3 0");
+        Zap("live 1 0");
+        Assert.Equal(news[now].title, TextOf("NowPlaying"));
+        Assert.Equal("No EPG found", TextOf("nextProgramme"));
+        Assert.Equal("NO EPG FOUND", TextOf("epg3"));
     }
 
     [Fact]

@@ -32,6 +32,13 @@ public abstract class PlayerTest : IDisposable
     }
 
     protected int Port => panel.Port;
+
+    // The panel goes away: its port refuses connections from now on.
+    protected void StopPanel()
+    {
+        panel.Dispose();
+    }
+
     protected string Output => output.ToString();
 
     // A new run of the example on the same data folder, with its output starting empty.

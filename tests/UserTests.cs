@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +37,11 @@ public class UserTests : PlayerTest
             Assert.True(Scene.UI.LoginBTN.interactable);
             Assert.False(Scene.UI.ProgressBar.activeSelf);
         }
+        StopPanel();
+        Run("login " + Url + " demo demo");
+        WaitForOutput("[toast] Connection refused");
+        Assert.True(Scene.UI.LoginBTN.interactable);
+        Assert.False(Scene.UI.ProgressBar.activeSelf);
         Assert.Empty(DataHandler.GetUsersdata());
     }
 
@@ -71,6 +77,11 @@ public class UserTests : PlayerTest
         File.WriteAllText(PanelData, File.ReadAllText(PanelData).Replace("\"status\": \"Disabled\"", "\"status\": \"Banned\""));
         Run("user 1");
         WaitForOutput("[toast] Welcome to the demo panel");
+
+        StopPanel();
+        Run("user 1");
+        WaitForOutput("[toast] Connection refused");
+        Assert.False(Scene.UI.ProgressBar.activeSelf);
     }
 
     [Fact]
@@ -102,6 +113,8 @@ public class UserTests : PlayerTest
         Scene.Game.CurrentFavData.FavMovies.Add(new AvailableChannel { stream_id = 299, name = "Gone", category_id = "10" });
         Scene.Game.CurrentFavData.FavLive.Add(new AvailableChannel { stream_id = 101, name = "News One", category_id = "1" });
         Scene.Game.CurrentFavData.FavLive.Add(new AvailableChannel { stream_id = 199, name = "Gone", category_id = "1" });
+        Scene.Game.CurrentFavData.RecentWatchEpisode.Add(new RecentEpisode { SeriesStreamid = 3011 });
+        File.WriteAllText(PanelData, Regex.Replace(File.ReadAllText(PanelData), "\"episode_run_time\": \"\\d+\", ", ""));
         Run("refresh");
         WaitForOutput("[toast] Channels refreshed successfully", 2);
         Run("list Live");
@@ -112,5 +125,11 @@ public class UserTests : PlayerTest
         Assert.Equal("0. FAVOURITES (0)\n1. Drama (2)\n2. Documentary (1)\n3. UNCATEGORIES (0)", TextOf("CategoryList"));
         Assert.Equal(new[] { 201 }, DataHandler.GetFavInfo()[DemoKey].FavMovies.Select(m => m.stream_id));
         Assert.Equal(new[] { 101 }, DataHandler.GetFavInfo()[DemoKey].FavLive.Select(c => c.stream_id));
+        Assert.Equal(new[] { 3011 }, DataHandler.GetFavInfo()[DemoKey].RecentWatchEpisode.Select(e => e.SeriesStreamid));
+
+        StopPanel();
+        Run("refresh");
+        WaitForOutput("[toast] Connection refused");
+        Assert.Null(GameObject.Find("DialogProgress"));
     }
 }

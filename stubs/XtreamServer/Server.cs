@@ -132,7 +132,7 @@ namespace XtreamServer
                         listings.Add(new JObject
                         {
                             ["title"] = Convert.ToBase64String(Encoding.UTF8.GetBytes((string)show["title"])),
-                            ["description"] = Convert.ToBase64String(Encoding.UTF8.GetBytes((string)show["desc"])),
+                            ["description"] = Convert.ToBase64String(Encoding.UTF8.GetBytes((string)show["desc"] ?? "")),
                             ["start"] = start.ToString("yyyy-MM-dd HH:mm:ss"),
                             ["end"] = start.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"),
                             ["start_timestamp"] = Unix(start),
@@ -179,7 +179,7 @@ namespace XtreamServer
             foreach ((string channel, DateTime start, JToken show) in Programmes(data))
             {
                 xml.Append("<programme start=\"" + start.ToString("yyyyMMddHHmmss") + " +0000\" stop=\"" + start.AddHours(1).ToString("yyyyMMddHHmmss") + " +0000\" channel=\"" + SecurityElement.Escape(channel) + "\">");
-                xml.Append("<title>" + SecurityElement.Escape((string)show["title"]) + "</title><desc>" + SecurityElement.Escape((string)show["desc"]) + "</desc></programme>\n");
+                xml.Append("<title>" + SecurityElement.Escape((string)show["title"]) + "</title>" + (show["desc"] == null ? "" : "<desc>" + SecurityElement.Escape((string)show["desc"]) + "</desc>") + "</programme>\n");
             }
             return xml.Append("</tv>\n").ToString();
         }
