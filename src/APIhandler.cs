@@ -249,7 +249,7 @@ public class APIhandler : MonoBehaviour
         {
             var resp = await liveStream.Content.ReadAsStringAsync();
             resp = resp.Replace(Environment.NewLine, string.Empty);
-            if (!string.IsNullOrWhiteSpace(resp.ToString())) 
+            if (!string.IsNullOrWhiteSpace(resp)) 
               StartCoroutine(Processjson_ServerAPI(resp, "Live_Stream"));
         }
         else
@@ -266,7 +266,7 @@ public class APIhandler : MonoBehaviour
         {
             var resp = await vodStream.Content.ReadAsStringAsync();
             resp = resp.Replace(Environment.NewLine, string.Empty);
-            if (!string.IsNullOrWhiteSpace(resp.ToString()))
+            if (!string.IsNullOrWhiteSpace(resp))
                 StartCoroutine(Processjson_ServerAPI(resp, "Movie_Stream"));
           
         }
@@ -284,7 +284,7 @@ public class APIhandler : MonoBehaviour
         {
             var resp = await seriesStream.Content.ReadAsStringAsync();
             resp = resp.Replace(Environment.NewLine, string.Empty);
-            if (!string.IsNullOrWhiteSpace(resp.ToString()) &&!resp.ToString().Contains("user_info"))
+            if (!string.IsNullOrWhiteSpace(resp) &&!resp.Contains("user_info"))
                 StartCoroutine(Processjson_ServerAPI(resp, "Series_Stream"));
            
         }
@@ -302,7 +302,7 @@ public class APIhandler : MonoBehaviour
         {
             var resp = await liveCat.Content.ReadAsStringAsync();
             resp = resp.Replace(Environment.NewLine, string.Empty);
-            if (!string.IsNullOrWhiteSpace(resp.ToString()))
+            if (!string.IsNullOrWhiteSpace(resp))
                 StartCoroutine(Processjson_ServerAPI(resp, "Live_Cat"));
            
         }
@@ -320,7 +320,7 @@ public class APIhandler : MonoBehaviour
         {
             var resp = await movieCat.Content.ReadAsStringAsync();
             resp = resp.Replace(Environment.NewLine, string.Empty);
-            if (!string.IsNullOrWhiteSpace(resp.ToString()))
+            if (!string.IsNullOrWhiteSpace(resp))
                 StartCoroutine(Processjson_ServerAPI(resp, "Movie_Cat"));
            
         }
@@ -338,7 +338,7 @@ public class APIhandler : MonoBehaviour
         {
             var resp = await seriesCat.Content.ReadAsStringAsync();
             resp = resp.Replace(Environment.NewLine, string.Empty);
-            if (!string.IsNullOrWhiteSpace(resp.ToString())&&!resp.ToString().Contains("user_info"))
+            if (!string.IsNullOrWhiteSpace(resp)&&!resp.Contains("user_info"))
                 StartCoroutine(Processjson_ServerAPI(resp, "Series_Cat"));
             
         }
@@ -438,7 +438,7 @@ public class APIhandler : MonoBehaviour
                         foreach (var element in j[i]["backdrop_path"])
                         {
                             if(element!=null)
-                             a.backdrop_path.Add((string)element.ToString());
+                             a.backdrop_path.Add(element.ToString());
                         }
                     }
                 }
@@ -466,7 +466,7 @@ public class APIhandler : MonoBehaviour
                 if (jsonString.Contains("category_id"))
                 {
                     if (j[i]["category_id"] != null)
-                        a.category_id = (string)j[i]["category_id"].ToString();
+                        a.category_id = j[i]["category_id"].ToString();
                     else
                         a.category_id = null;
                 }
@@ -879,18 +879,16 @@ public class APIhandler : MonoBehaviour
 
     private void FindNonCategoryChannel(List<AvailableChannel> channels)
     {
-        List<AvailableChannel> allavailablechannels = channels;
-
         for (int k = 0; k < GameController.Instance.CurrentUserChannels.categories_LiveStream.Count; k++)
         {
-            for (int i = 0; i < allavailablechannels.Count; i++)
+            for (int i = 0; i < channels.Count; i++)
             {
-                allavailablechannels.RemoveAt(i);
+                channels.RemoveAt(i);
             }
         }
 
         GameController.Instance.CurrentUserChannels.categories_LiveStream.Add(new Categories(null, "UNCATEGORIES", 0));
-        GameController.Instance.CurrentUserChannels.categories_LiveStream[GameController.Instance.CurrentUserChannels.categories_LiveStream.Count - 1].Init(allavailablechannels);
+        GameController.Instance.CurrentUserChannels.categories_LiveStream[GameController.Instance.CurrentUserChannels.categories_LiveStream.Count - 1].Init(channels);
     }
 
 
@@ -903,8 +901,8 @@ public class APIhandler : MonoBehaviour
         if (PlayerPrefs.GetInt("PlayerChannelAutoUpdate") == 0)
         {
 
-            int num = int.Parse((DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("ChannelAutoUpdate"))).Days.ToString());
-            if (num / 1 >= 1)
+            int daysSinceUpdate = (DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("ChannelAutoUpdate"))).Days;
+            if (daysSinceUpdate >= 1)
             {
                 GameController.Instance.ScreenHandlerInstance.CheckUpdation(true, true);
                 return;
@@ -1002,7 +1000,6 @@ public class APIhandler : MonoBehaviour
     public async void Catchup(int streamid,string name)
     {
 
-        WWWForm _form = new WWWForm();
         string url = CreateURL();
 
 

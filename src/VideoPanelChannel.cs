@@ -179,25 +179,25 @@ public class VideoPanelChannel : MonoBehaviour {
                     epgStartTime4 = "";
                     epgEndTime4 = "";
 
-                    strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[0];
-                    strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(char.Parse(" "))[0];
-                    strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[1];
+                    strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(' ')[0];
+                    strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(' ')[0];
+                    strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(' ')[1];
                     TimeSpan strCurStartTimeSpann = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)), int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
                     
                     if (GameController.Instance.EpgPrograme.Count > i + 1)
                     {
-                        strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(char.Parse(" "))[0];
-                        strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(char.Parse(" "))[0];
+                        strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(' ')[0];
+                        strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(' ')[0];
                     }
                     if (GameController.Instance.EpgPrograme.Count > i + 2)
                     {
-                        epgStartTime3 = GameController.Instance.EpgPrograme[i + 2].start.Split(char.Parse(" "))[0];
-                        epgEndTime3 = GameController.Instance.EpgPrograme[i + 2].stop.Split(char.Parse(" "))[0];
+                        epgStartTime3 = GameController.Instance.EpgPrograme[i + 2].start.Split(' ')[0];
+                        epgEndTime3 = GameController.Instance.EpgPrograme[i + 2].stop.Split(' ')[0];
                     }
                     if (GameController.Instance.EpgPrograme.Count > i + 3)
                     {
-                        epgStartTime4 = GameController.Instance.EpgPrograme[i + 3].start.Split(char.Parse(" "))[0];
-                        epgEndTime4 = GameController.Instance.EpgPrograme[i + 3].stop.Split(char.Parse(" "))[0];
+                        epgStartTime4 = GameController.Instance.EpgPrograme[i + 3].start.Split(' ')[0];
+                        epgEndTime4 = GameController.Instance.EpgPrograme[i + 3].stop.Split(' ')[0];
                     }
                     if (double.Parse(strCurStartTime) <= double.Parse((DateTime.UtcNow + strCurStartTimeSpann).ToString("yyyyMMddHHmmss")))
                     {

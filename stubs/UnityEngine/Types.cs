@@ -1,5 +1,5 @@
 // Stand-in for Unity's small engine types (Time, Debug, Vector3, Color, Application, PlayerPrefs, JsonUtility,
-// inspector attributes, WWWForm): called members only. PlayerPrefs live in a file under Application.persistentDataPath.
+// inspector attributes): called members only. PlayerPrefs live in a file under Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -149,9 +149,5 @@ namespace UnityEngine
         public Header(string header)
         {
         }
-    }
-
-    public sealed class WWWForm
-    {
     }
 }
