@@ -507,11 +507,7 @@ public class APIhandler : MonoBehaviour
                 GameController.Instance.CurrentUserChannels.categories_LiveStream.Add(new Categories(null, "UNCATEGORIES", 0));
                 for (int i = 0; i < GameController.Instance.CurrentUserChannels.categories_LiveStream.Count; i++)
                 {
-                    if (i < GameController.Instance.CurrentUserChannels.categories_LiveStream.Count - 1)
-                        GameController.Instance.CurrentUserChannels.categories_LiveStream[i].Init(GameController.Instance.CurrentUserChannels.available_channels_LiveStream);
-                    else
-                        GameController.Instance.CurrentUserChannels.categories_LiveStream[i].Init(GameController.Instance.CurrentUserChannels.available_channels_LiveStream);
-                   
+                    GameController.Instance.CurrentUserChannels.categories_LiveStream[i].Init(GameController.Instance.CurrentUserChannels.available_channels_LiveStream);
                     yield return true;
                 }
                 GameController.Instance.Default_categories_LiveStream = GameController.Instance.CurrentUserChannels.categories_LiveStream;
@@ -543,10 +539,6 @@ public class APIhandler : MonoBehaviour
                 GameController.Instance.CurrentUserChannels.categories_Movie.Add(new Categories(null, "UNCATEGORIES", 0));
                 for (int i = 0; i < GameController.Instance.CurrentUserChannels.categories_Movie.Count; i++)
                 {
-                    if (i < GameController.Instance.CurrentUserChannels.categories_Movie.Count - 1)
-                        GameController.Instance.CurrentUserChannels.categories_Movie[i].Init(GameController.Instance.CurrentUserChannels.available_channele_Movie);
-                    else
-                        GameController.Instance.CurrentUserChannels.categories_Movie[i].Init(GameController.Instance.CurrentUserChannels.available_channele_Movie);
                     GameController.Instance.CurrentUserChannels.categories_Movie[i].Init(GameController.Instance.CurrentUserChannels.available_channele_Movie);
                     yield return true;
                 }
@@ -577,14 +569,6 @@ public class APIhandler : MonoBehaviour
                 GameController.Instance.CurrentUserChannels.categories_SeriesStream.Add(new Categories(null, "UNCATEGORIES", 0));
                 for (int i = 0; i < GameController.Instance.CurrentUserChannels.categories_SeriesStream.Count; i++)
                 {
-                    if (i < GameController.Instance.CurrentUserChannels.categories_SeriesStream.Count - 1)
-                    {
-                        
-                        GameController.Instance.CurrentUserChannels.categories_SeriesStream[i].Init(GameController.Instance.CurrentUserChannels.available_channels_SeriesStream);
-                    }
-                    else
-                        GameController.Instance.CurrentUserChannels.categories_SeriesStream[i].Init(GameController.Instance.CurrentUserChannels.available_channels_SeriesStream);
-                    
                     GameController.Instance.CurrentUserChannels.categories_SeriesStream[i].Init(GameController.Instance.CurrentUserChannels.available_channels_SeriesStream);
                     yield return true;
                 }
@@ -847,10 +831,6 @@ public class APIhandler : MonoBehaviour
 
         for (int i = 0; i < GameController.Instance.CurrentUserChannels.categories_Seasons.Count; i++)
         {
-            if (i < GameController.Instance.CurrentUserChannels.categories_Seasons.Count - 1)
-                GameController.Instance.CurrentUserChannels.categories_Seasons[i].Init(GameController.Instance.CurrentUserChannels.available_episodes);
-            else
-                GameController.Instance.CurrentUserChannels.categories_Seasons[i].Init(GameController.Instance.CurrentUserChannels.available_episodes);
             GameController.Instance.CurrentUserChannels.categories_Seasons[i].Init(GameController.Instance.CurrentUserChannels.available_episodes);
         }
         GameController.Instance.Default_AvailableSessionCat = GameController.Instance.CurrentUserChannels.categories_Seasons;
