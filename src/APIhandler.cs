@@ -577,15 +577,15 @@ public class APIhandler : MonoBehaviour
 
         }
         yield return new WaitForSeconds(5.0f);
-        Dictionary<string, ServerAPIDATA> users = DataHandler.GetChannelInfo();
+        Dictionary<string, ServerAPIDATA> channelInfo = DataHandler.GetChannelInfo();
 
-        if (users.ContainsKey(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url))
+        if (channelInfo.ContainsKey(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url))
         {
-            users[GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url] = GameController.Instance.CurrentUserChannels;
+            channelInfo[GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url] = GameController.Instance.CurrentUserChannels;
         }
         else
         {
-            users.Add(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url, GameController.Instance.CurrentUserChannels);
+            channelInfo.Add(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url, GameController.Instance.CurrentUserChannels);
         }
         for (int i = 0; i < GameController.Instance.CurrentFavData.FavLive.Count; i++)
         {
@@ -639,7 +639,7 @@ public class APIhandler : MonoBehaviour
                 i--;
             }
         }
-        DataHandler.SaveUsers_ChannelInfo(users);
+        DataHandler.SaveUsers_ChannelInfo(channelInfo);
 
 
 
@@ -955,9 +955,9 @@ public class APIhandler : MonoBehaviour
                 }
             }
 
-            Dictionary<string, EPGDATA> users = DataHandler.GetEpgInfo();
-            users.Add(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url, GameController.Instance.CurrentEPGData);
-            DataHandler.SaveEPG(users);
+            Dictionary<string, EPGDATA> epgInfo = DataHandler.GetEpgInfo();
+            epgInfo.Add(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url, GameController.Instance.CurrentEPGData);
+            DataHandler.SaveEPG(epgInfo);
             Debug.Log(GameController.Instance.CurrentEPGData.epgProgramme.Count);
             PlayerPrefs.SetString("ChannelAutoUpdate", DateTime.Now.ToString());
             EpgLoaderDialog.Hide();

@@ -182,7 +182,7 @@ public class VideoPanelChannel : MonoBehaviour {
                     strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(' ')[0];
                     strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(' ')[0];
                     strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(' ')[1];
-                    TimeSpan strCurStartTimeSpann = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)), int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
+                    TimeSpan curStartTimeSpan = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)), int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
                     
                     if (GameController.Instance.EpgPrograme.Count > i + 1)
                     {
@@ -199,9 +199,9 @@ public class VideoPanelChannel : MonoBehaviour {
                         epgStartTime4 = GameController.Instance.EpgPrograme[i + 3].start.Split(' ')[0];
                         epgEndTime4 = GameController.Instance.EpgPrograme[i + 3].stop.Split(' ')[0];
                     }
-                    if (double.Parse(strCurStartTime) <= double.Parse((DateTime.UtcNow + strCurStartTimeSpann).ToString("yyyyMMddHHmmss")))
+                    if (double.Parse(strCurStartTime) <= double.Parse((DateTime.UtcNow + curStartTimeSpan).ToString("yyyyMMddHHmmss")))
                     {
-                        if (double.Parse(strCureStopTime) >= double.Parse((DateTime.UtcNow + strCurStartTimeSpann).ToString("yyyyMMddHHmmss")))
+                        if (double.Parse(strCureStopTime) >= double.Parse((DateTime.UtcNow + curStartTimeSpan).ToString("yyyyMMddHHmmss")))
                         {
                             strCurStartTime = strCurStartTime.Substring(0, 4) + "/" + strCurStartTime.Substring(4, 2) + "/" + strCurStartTime.Substring(6, 2) + " " + strCurStartTime.Substring(8, 2) + ":" + strCurStartTime.Substring(10, 2) + ":" + strCurStartTime.Substring(12, 2);
                             strCureStopTime = strCureStopTime.Substring(0, 4) + "/" + strCureStopTime.Substring(4, 2) + "/" + strCureStopTime.Substring(6, 2) + " " + strCureStopTime.Substring(8, 2) + ":" + strCureStopTime.Substring(10, 2) + ":" + strCureStopTime.Substring(12, 2);
@@ -255,16 +255,16 @@ public class VideoPanelChannel : MonoBehaviour {
                             else
                             {
                                 GameController.Instance.UIControllerInstance.NowPlaying.text = GameController.Instance.EpgPrograme[i].title;
-                                DateTime dtStart = Convert.ToDateTime(strCurStartTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
-                                DateTime dtStop = Convert.ToDateTime(strCureStopTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                DateTime dtStart = Convert.ToDateTime(strCurStartTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
+                                DateTime dtStop = Convert.ToDateTime(strCureStopTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
                                 GameController.Instance.UIControllerInstance.NowProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                 GameController.Instance.UIControllerInstance.objNowPlaying.SetActive(true);
                                 TimeSpan diffe = (dtStop - dtStart);
-                                var getFloat = diffe.TotalSeconds;
-                                GameController.Instance.UIControllerInstance.LiveSlider.maxValue = Convert.ToSingle(getFloat);
+                                var programmeSeconds = diffe.TotalSeconds;
+                                GameController.Instance.UIControllerInstance.LiveSlider.maxValue = Convert.ToSingle(programmeSeconds);
                                 diffe = DateTime.Now - dtStart;
-                                var getFloat2 = diffe.TotalSeconds;
-                                GameController.Instance.UIControllerInstance.LiveSlider.value = Convert.ToSingle(getFloat2);
+                                var elapsedSeconds = diffe.TotalSeconds;
+                                GameController.Instance.UIControllerInstance.LiveSlider.value = Convert.ToSingle(elapsedSeconds);
                                 GameController.Instance.epg1.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i].title;
 
                                 if (PlayerPrefs.GetInt("ScreenNo") == 1)
@@ -272,32 +272,32 @@ public class VideoPanelChannel : MonoBehaviour {
                                     GameController.Instance.MS1NowPlaying.text = GameController.Instance.EpgPrograme[i].title;
                                     GameController.Instance.MS1NowProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                     GameController.Instance.MS1NowProgrammeTime.gameObject.SetActive(true);
-                                    GameController.Instance.MS1LiveSlider.maxValue = Convert.ToSingle(getFloat);
-                                    GameController.Instance.MS1LiveSlider.value = Convert.ToSingle(getFloat2);
+                                    GameController.Instance.MS1LiveSlider.maxValue = Convert.ToSingle(programmeSeconds);
+                                    GameController.Instance.MS1LiveSlider.value = Convert.ToSingle(elapsedSeconds);
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 2)
                                 {
                                     GameController.Instance.MS2NowPlaying.text = GameController.Instance.EpgPrograme[i].title;
                                     GameController.Instance.MS2NowProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                     GameController.Instance.MS2NowProgrammeTime.gameObject.SetActive(true);
-                                    GameController.Instance.MS2LiveSlider.maxValue = Convert.ToSingle(getFloat);
-                                    GameController.Instance.MS2LiveSlider.value = Convert.ToSingle(getFloat2);
+                                    GameController.Instance.MS2LiveSlider.maxValue = Convert.ToSingle(programmeSeconds);
+                                    GameController.Instance.MS2LiveSlider.value = Convert.ToSingle(elapsedSeconds);
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 3)
                                 {
                                     GameController.Instance.MS3NowPlaying.text = GameController.Instance.EpgPrograme[i].title;
                                     GameController.Instance.MS3NowProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                     GameController.Instance.MS3NowProgrammeTime.gameObject.SetActive(true);
-                                    GameController.Instance.MS3LiveSlider.maxValue = Convert.ToSingle(getFloat);
-                                    GameController.Instance.MS3LiveSlider.value = Convert.ToSingle(getFloat2);
+                                    GameController.Instance.MS3LiveSlider.maxValue = Convert.ToSingle(programmeSeconds);
+                                    GameController.Instance.MS3LiveSlider.value = Convert.ToSingle(elapsedSeconds);
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 4)
                                 {
                                     GameController.Instance.MS4NowPlaying.text = GameController.Instance.EpgPrograme[i].title;
                                     GameController.Instance.MS4NowProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                     GameController.Instance.MS4NowProgrammeTime.gameObject.SetActive(true);
-                                    GameController.Instance.MS4LiveSlider.maxValue = Convert.ToSingle(getFloat);
-                                    GameController.Instance.MS4LiveSlider.value = Convert.ToSingle(getFloat2);
+                                    GameController.Instance.MS4LiveSlider.maxValue = Convert.ToSingle(programmeSeconds);
+                                    GameController.Instance.MS4LiveSlider.value = Convert.ToSingle(elapsedSeconds);
                                 }
                             }
                             if (GameController.Instance.EpgPrograme.Count <= i + 1 || string.IsNullOrEmpty(GameController.Instance.EpgPrograme[i + 1].title))
@@ -334,8 +334,8 @@ public class VideoPanelChannel : MonoBehaviour {
                             else
                             {
                                 GameController.Instance.UIControllerInstance.nextProgramme.text = GameController.Instance.EpgPrograme[i + 1].title;
-                                DateTime dtStart = Convert.ToDateTime(strNextStartTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
-                                DateTime dtStop = Convert.ToDateTime(strnextStopTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                DateTime dtStart = Convert.ToDateTime(strNextStartTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
+                                DateTime dtStop = Convert.ToDateTime(strnextStopTime).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
                                 GameController.Instance.UIControllerInstance.NextProgrammeTime.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm");
                                 GameController.Instance.UIControllerInstance.objNextPlaying.SetActive(true);
                                 GameController.Instance.epg2.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 1].title;
@@ -375,8 +375,8 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else
                                 {
-                                    DateTime dtStart = Convert.ToDateTime(epgStartTime3).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
-                                    DateTime dtStop = Convert.ToDateTime(epgEndTime3).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                    DateTime dtStart = Convert.ToDateTime(epgStartTime3).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
+                                    DateTime dtStop = Convert.ToDateTime(epgEndTime3).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
                                     GameController.Instance.epg3.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 2].title;
 
                                 }
@@ -393,8 +393,8 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else
                                 {
-                                    DateTime dtStart = Convert.ToDateTime(epgStartTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
-                                    DateTime dtStop = Convert.ToDateTime(epgEndTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - strCurStartTimeSpann);
+                                    DateTime dtStart = Convert.ToDateTime(epgStartTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
+                                    DateTime dtStop = Convert.ToDateTime(epgEndTime4).Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow) - curStartTimeSpan);
                                     GameController.Instance.epg4.text = dtStart.ToString("HH:mm") + " / " + dtStop.ToString("HH:mm") + " - " + GameController.Instance.EpgPrograme[i + 3].title;
                                 }
                             }
